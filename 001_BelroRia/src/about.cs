@@ -9,7 +9,7 @@ public sealed class HashUtility
     private static string Sha1Hex(byte[] data)
     {
         SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
-        return BitConverter.ToString(sha1.ComputeHash(data)).Replace(Strings.av(1413753384), string.Empty);
+        return BitConverter.ToString(sha1.ComputeHash(data)).Replace(StringResolver.GetString(1413753384), string.Empty);
     }
 
 
@@ -19,12 +19,12 @@ public sealed class HashUtility
         try
         {
             sha256 = new SHA256CryptoServiceProvider();
-            return BitConverter.ToString(sha256.ComputeHash(data)).Replace(Strings.av(1413753384), string.Empty);
+            return BitConverter.ToString(sha256.ComputeHash(data)).Replace(StringResolver.GetString(1413753384), string.Empty);
         }
         catch (Exception)
         {
             SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
-            string hex = BitConverter.ToString(sha1.ComputeHash(data)).Replace(Strings.av(1413753384), string.Empty);
+            string hex = BitConverter.ToString(sha1.ComputeHash(data)).Replace(StringResolver.GetString(1413753384), string.Empty);
             return (hex + hex).Substring(0, 64);
         }
     }
@@ -57,7 +57,7 @@ public sealed class Updater
 
     private void ShowError(string message)
     {
-        System.Windows.Forms.MessageBox.Show(message, Strings.av(1413753665), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+        System.Windows.Forms.MessageBox.Show(message, StringResolver.GetString(1413753665), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
     }
 
     public bool RunUpdate()
@@ -65,35 +65,35 @@ public sealed class Updater
         bool success = false;
         try
         {
-            ReleaseDownloader downloader = new ReleaseDownloader();
-            Logger.bw(Strings.av(1413753696) + GetAppDirectory() + Strings.av(1413752976));
-            BelroRia.ReleaseInfo release = downloader.cl(GetAppDirectory() + Strings.av(1413752976));
+            ReleaseFiles downloader = new ReleaseFiles();
+            Logger.LogInfo(StringResolver.GetString(1413753696) + GetAppDirectory() + StringResolver.GetString(1413752976));
+            BelroRia.ReleaseInfo release = downloader.LoadReleaseInfo(GetAppDirectory() + StringResolver.GetString(1413752976));
             if (release != null)
             {
-                Logger.bw(Strings.av(1413752974) + release.FileList.Count + Strings.av(1413753016));
+                Logger.LogInfo(StringResolver.GetString(1413752974) + release.FileList.Count + StringResolver.GetString(1413753016));
                 foreach (BelroRia.FileItem item in release.FileList)
                 {
-                    Logger.bw(Strings.av(1413753007) + item.URL);
-                    string downloaded = downloader.cj(item.URL);
-                    Logger.bx(Strings.av(1413753048) + downloaded);
-                    if (!downloaded.ToLower().Equals(Strings.av(1413753037).ToLower()))
+                    Logger.LogInfo(StringResolver.GetString(1413753007) + item.URL);
+                    string downloaded = downloader.GetFileName(item.URL);
+                    Logger.LogInfoTagged(StringResolver.GetString(1413753048) + downloaded);
+                    if (!downloaded.ToLower().Equals(StringResolver.GetString(1413753037).ToLower()))
                     {
-                        downloader.cr(downloaded, GetAppDirectory(), GetDestinationDirectory());
+                        downloader.MoveFileIfExists(downloaded, GetAppDirectory(), GetDestinationDirectory());
                     }
                 }
-                Logger.bw(Strings.av(1413753080));
+                Logger.LogInfo(StringResolver.GetString(1413753080));
                 success = true;
             }
             else
             {
-                Logger.bw(Strings.av(1413752854));
-                ShowError(Strings.av(1413752840));
+                Logger.LogInfo(StringResolver.GetString(1413752854));
+                ShowError(StringResolver.GetString(1413752840));
             }
         }
         catch (Exception ex)
         {
-            Logger.ca(ex, true, null);
-            ShowError(Strings.av(1413752868) + ex.Message + Strings.av(1413753525) + ex.StackTrace);
+            Logger.LogException(ex, true, null);
+            ShowError(StringResolver.GetString(1413752868) + ex.Message + StringResolver.GetString(1413753525) + ex.StackTrace);
         }
         return success;
     }
@@ -101,7 +101,7 @@ public sealed class Updater
     public string GetAppDirectory()
     {
         string path = System.Windows.Forms.Application.ExecutablePath;
-        int index = path.LastIndexOf(Strings.av(1413752914));
+        int index = path.LastIndexOf(StringResolver.GetString(1413752914));
         if (index != -1)
         {
             path = path.Substring(0, index + 1);

@@ -1,0 +1,7 @@
+internal static class j
+{
+    internal static long cb()
+    {
+        return 0L;
+    }
+}
