@@ -28,6 +28,7 @@ public class ReleaseFilesTests
             Assert.Equal("cd34", info.FileList[1].Hash);
         }
         Assert.Null(files.LoadReleaseInfo(path));
+        Assert.ThrowsAny<IOException>(() => files.SaveReleaseInfo(release, Path.Combine(path, "missing", "release.xml")));
     }
 
     [Fact]
@@ -36,7 +37,7 @@ public class ReleaseFilesTests
         ReleaseFiles files = new ReleaseFiles();
         Assert.Equal(ReleaseFiles.VersionComparison.Newer, files.CompareVersionStrings("1.10", "1.9"));
         Assert.Equal(ReleaseFiles.VersionComparison.Same, files.CompareVersionStrings("1.2", "1.2.0"));
-        Assert.Equal(ReleaseFiles.VersionComparison.Older, files.CompareWithVersion(new Version(2, 1), "2.1.0"));
+        Assert.Equal(ReleaseFiles.VersionComparison.Same, files.CompareWithVersion(new Version(2, 1), "2.1.0"));
         Assert.Equal(ReleaseFiles.VersionComparison.Same, files.CompareWithVersion(new Version(2, 1, 0), "2.1"));
         Assert.Throws<FormatException>(() => files.CompareVersionStrings("1..2", "1.2"));
         Assert.Throws<FormatException>(() => files.CompareWithVersion(new Version(1, 0), ""));

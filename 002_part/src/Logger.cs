@@ -97,13 +97,17 @@ public sealed class Logger
             }
             // This must be cleared before the replay. While closed, Write queues messages in
             // pending, and they are written after the open message in the order they arrived.
-            Logger.closed = false;
-            Logger.LogInfo(StringResolver.GetString(2100925485));
-            foreach (string text in Logger.pending)
+            // The lock keeps other threads' writes out until the replay is done.
+            lock (Logger.syncRoot)
             {
-                Logger.WriteLine(text);
+                Logger.closed = false;
+                Logger.LogInfo(StringResolver.GetString(2100925485));
+                foreach (string text in Logger.pending)
+                {
+                    Logger.WriteLine(text);
+                }
+                Logger.pending.Clear();
             }
-            Logger.pending.Clear();
             result = true;
         }
         catch (Exception ex2)

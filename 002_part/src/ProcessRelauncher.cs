@@ -38,8 +38,13 @@ internal sealed class ProcessRelauncher
                 processStartInfo.Arguments = this.arguments;
                 Process process = Process.Start(processStartInfo);
                 process.WaitForExit(300000);
+                process.Dispose();
                 Logger.LogInfo(StringResolver.GetString(2100925761) + this.arguments + StringResolver.GetString(2100925857));
-                Process.Start(new ProcessStartInfo(this.arguments + StringResolver.GetString(2100925857)));
+                Process target = Process.Start(new ProcessStartInfo(this.arguments + StringResolver.GetString(2100925857)));
+                if (target != null)
+                {
+                    target.Dispose();
+                }
                 result = true;
             }
             catch (Exception ex)
@@ -119,6 +124,7 @@ internal sealed class ProcessRelauncher
             {
                 return false;
             }
+            processById.Dispose();
             return true;
         }
         catch (Exception)

@@ -105,7 +105,7 @@ public sealed class ReleaseFiles
         return releaseInfo;
     }
     /// <summary>
-    /// Every error is swallowed, so the caller cannot tell whether the file was written.
+    /// Any error reaches the caller, after the writer is closed.
     /// </summary>
     public void SaveReleaseInfo(ReleaseInfo releaseInfo, string path)
     {
@@ -122,6 +122,7 @@ public sealed class ReleaseFiles
         }
         catch (Exception)
         {
+            throw;
         }
         finally
         {
@@ -152,8 +153,8 @@ public sealed class ReleaseFiles
     /// <summary>
     /// Compares only major, minor and build, and the result describes version relative to other.
     /// Missing parts of other count as 0, and extra parts are ignored. A non-numeric or empty part
-    /// throws FormatException. Version.Build is -1 when a Version has only two parts, so 2.1
-    /// against "2.1.0" gives Older, while 2.1.0 against "2.1" gives Same.
+    /// throws FormatException. A Version with only two parts has Build -1, which counts as 0, so
+    /// 2.1 against "2.1.0" gives Same.
     /// </summary>
     public ReleaseFiles.VersionComparison CompareWithVersion(Version version, string other)
     {
@@ -192,11 +193,11 @@ public sealed class ReleaseFiles
         {
             return ReleaseFiles.VersionComparison.Older;
         }
-        if (version.Build > num3)
+        if (Math.Max(version.Build, 0) > num3)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (version.Build < num3)
+        if (Math.Max(version.Build, 0) < num3)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
