@@ -99,7 +99,7 @@ internal static class StringResolver
                         tKey = null;
                     }
                     sKey = -89009087;
-                    long stamp = j.cb();
+                    long stamp = KeyStamp.Get();
                     sKey ^= (int)(uint)stamp;
                     sKey ^= 950285643;
                     hash = hash & 268435314 ^ 6788;

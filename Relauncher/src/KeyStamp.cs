@@ -1,0 +1,7 @@
+internal static class KeyStamp
+{
+    internal static long Get()
+    {
+        return 0L;
+    }
+}

@@ -1,7 +1,0 @@
-internal static class j
-{
-    internal static long cb()
-    {
-        return 0L;
-    }
-}
