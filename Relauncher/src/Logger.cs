@@ -110,9 +110,9 @@ public sealed class Logger
             }
             result = true;
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            Logger.WriteEventLog(ex2.Message + StringResolver.GetString(2100925441) + ex2.StackTrace);
+            Logger.WriteEventLog(ex.Message + StringResolver.GetString(2100925441) + ex.StackTrace);
         }
         return result;
     }
@@ -322,14 +322,14 @@ public sealed class Logger
     private static string GetExtension(string fileName, bool includeSeparator)
     {
         string text = string.Empty;
-        int num = fileName.LastIndexOf(StringResolver.GetString(2100925456));
-        if (num > 0)
+        int separatorIndex = fileName.LastIndexOf(StringResolver.GetString(2100925456));
+        if (separatorIndex > 0)
         {
             if (!includeSeparator)
             {
-                num++;
+                separatorIndex++;
             }
-            text = fileName.Substring(num);
+            text = fileName.Substring(separatorIndex);
         }
         return text;
     }
@@ -342,10 +342,10 @@ public sealed class Logger
         string text = string.Empty;
         if (!string.IsNullOrEmpty(fileName))
         {
-            int num = fileName.LastIndexOf(StringResolver.GetString(2100925456));
-            if (num > 0)
+            int separatorIndex = fileName.LastIndexOf(StringResolver.GetString(2100925456));
+            if (separatorIndex > 0)
             {
-                text = fileName.Substring(0, num);
+                text = fileName.Substring(0, separatorIndex);
             }
         }
         return text;
@@ -364,7 +364,7 @@ public sealed class Logger
     private static string logDirectory;
     private static string logFileName;
     private static List<string> pending = new List<string>();
-    public delegate void LogHandler(string p0);
+    public delegate void LogHandler(string message);
     public enum LogLevel
     {
         Off = 0,

@@ -66,10 +66,10 @@ internal sealed class ProcessRelauncher
     public string GetAppDirectory()
     {
         string result = Application.ExecutablePath;
-        int num = result.LastIndexOf(StringResolver.GetString(2100925939));
-        if (num != -1)
+        int separatorIndex = result.LastIndexOf(StringResolver.GetString(2100925939));
+        if (separatorIndex != -1)
         {
-            result = result.Substring(0, num + 1);
+            result = result.Substring(0, separatorIndex + 1);
         }
         return result;
     }

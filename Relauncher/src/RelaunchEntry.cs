@@ -16,19 +16,19 @@ internal sealed class RelaunchEntry
         {
             return;
         }
-        int num = 0;
+        int processId = 0;
         string text = string.Empty;
         try
         {
-            num = Convert.ToInt32(args[0]);
-            int num2 = 1;
-            while (num2 < args.Length)
+            processId = Convert.ToInt32(args[0]);
+            int index = 1;
+            while (index < args.Length)
             {
-                text = text + args[num2] + StringResolver.GetString(2100925448);
-                num2++;
+                text = text + args[index] + StringResolver.GetString(2100925448);
+                index++;
             }
             text = text.Trim();
-            ProcessRelauncher relauncher = new ProcessRelauncher(num, text);
+            ProcessRelauncher relauncher = new ProcessRelauncher(processId, text);
             Logger.Open(relauncher.GetAppDirectory(), StringResolver.GetString(2100926140), StringResolver.GetString(2100926097));
             Logger.LogInfo(StringResolver.GetString(2100926182) + text);
             if (relauncher.RelaunchElevated())

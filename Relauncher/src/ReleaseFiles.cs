@@ -16,14 +16,14 @@ public sealed class ReleaseFiles
     public string GetFileName(string path)
     {
         string text = path;
-        int num = path.LastIndexOfAny(new char[]
+        int separatorIndex = path.LastIndexOfAny(new char[]
         {
             '\\',
             '/'
         });
-        if (num > 0)
+        if (separatorIndex > 0)
         {
-            text = text.Substring(num + 1);
+            text = text.Substring(separatorIndex + 1);
         }
         return text;
     }
@@ -33,14 +33,14 @@ public sealed class ReleaseFiles
     public string GetLeafName(string path)
     {
         string text = path;
-        int num = path.LastIndexOfAny(new char[]
+        int separatorIndex = path.LastIndexOfAny(new char[]
         {
             '\\',
             '/'
         });
-        if (num > 0)
+        if (separatorIndex > 0)
         {
-            text = text.Substring(num + 1);
+            text = text.Substring(separatorIndex + 1);
         }
         return text;
     }
@@ -139,10 +139,10 @@ public sealed class ReleaseFiles
     public string StripSuffix(string name)
     {
         string text = name;
-        int num = name.LastIndexOf(StringResolver.GetString(2100925456));
-        if (num > 0)
+        int separatorIndex = name.LastIndexOf(StringResolver.GetString(2100925456));
+        if (separatorIndex > 0)
         {
-            text = text.Substring(0, num);
+            text = text.Substring(0, separatorIndex);
         }
         if (text.EndsWith(StringResolver.GetString(2100925573)))
         {
@@ -158,46 +158,46 @@ public sealed class ReleaseFiles
     /// </summary>
     public ReleaseFiles.VersionComparison CompareWithVersion(Version version, string other)
     {
-        string[] array = other.Split(new char[]
+        string[] parts = other.Split(new char[]
         {
             '.'
         });
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
-        if (array.Length >= 1)
+        int major = 0;
+        int minor = 0;
+        int build = 0;
+        if (parts.Length >= 1)
         {
-            num = Convert.ToInt32(array[0]);
+            major = Convert.ToInt32(parts[0]);
         }
-        if (array.Length >= 2)
+        if (parts.Length >= 2)
         {
-            num2 = Convert.ToInt32(array[1]);
+            minor = Convert.ToInt32(parts[1]);
         }
-        if (array.Length >= 3)
+        if (parts.Length >= 3)
         {
-            num3 = Convert.ToInt32(array[2]);
+            build = Convert.ToInt32(parts[2]);
         }
-        if (version.Major > num)
+        if (version.Major > major)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (version.Major < num)
+        if (version.Major < major)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
-        if (version.Minor > num2)
+        if (version.Minor > minor)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (version.Minor < num2)
+        if (version.Minor < minor)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
-        if (Math.Max(version.Build, 0) > num3)
+        if (Math.Max(version.Build, 0) > build)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (Math.Max(version.Build, 0) < num3)
+        if (Math.Max(version.Build, 0) < build)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
@@ -210,65 +210,65 @@ public sealed class ReleaseFiles
     /// </summary>
     public ReleaseFiles.VersionComparison CompareVersionStrings(string first, string second)
     {
-        string[] array = first.Split(new char[]
+        string[] firstParts = first.Split(new char[]
         {
             '.'
         });
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
-        string[] array2 = second.Split(new char[]
+        int firstMajor = 0;
+        int firstMinor = 0;
+        int firstBuild = 0;
+        string[] secondParts = second.Split(new char[]
         {
             '.'
         });
-        int num4 = 0;
-        int num5 = 0;
-        int num6 = 0;
-        if (array.Length >= 1)
+        int secondMajor = 0;
+        int secondMinor = 0;
+        int secondBuild = 0;
+        if (firstParts.Length >= 1)
         {
-            num = Convert.ToInt32(array[0]);
+            firstMajor = Convert.ToInt32(firstParts[0]);
         }
-        if (array.Length >= 2)
+        if (firstParts.Length >= 2)
         {
-            num2 = Convert.ToInt32(array[1]);
+            firstMinor = Convert.ToInt32(firstParts[1]);
         }
-        if (array.Length >= 3)
+        if (firstParts.Length >= 3)
         {
-            num3 = Convert.ToInt32(array[2]);
+            firstBuild = Convert.ToInt32(firstParts[2]);
         }
-        if (array2.Length >= 1)
+        if (secondParts.Length >= 1)
         {
-            num4 = Convert.ToInt32(array2[0]);
+            secondMajor = Convert.ToInt32(secondParts[0]);
         }
-        if (array2.Length >= 2)
+        if (secondParts.Length >= 2)
         {
-            num5 = Convert.ToInt32(array2[1]);
+            secondMinor = Convert.ToInt32(secondParts[1]);
         }
-        if (array2.Length >= 3)
+        if (secondParts.Length >= 3)
         {
-            num6 = Convert.ToInt32(array2[2]);
+            secondBuild = Convert.ToInt32(secondParts[2]);
         }
-        if (num > num4)
+        if (firstMajor > secondMajor)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (num < num4)
+        if (firstMajor < secondMajor)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
-        if (num2 > num5)
+        if (firstMinor > secondMinor)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (num2 < num5)
+        if (firstMinor < secondMinor)
         {
             return ReleaseFiles.VersionComparison.Older;
         }
-        if (num3 > num6)
+        if (firstBuild > secondBuild)
         {
             return ReleaseFiles.VersionComparison.Newer;
         }
-        if (num3 < num6)
+        if (firstBuild < secondBuild)
         {
             return ReleaseFiles.VersionComparison.Older;
         }

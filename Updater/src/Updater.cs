@@ -65,20 +65,20 @@ public sealed class Updater
         bool success = false;
         try
         {
-            ReleaseFiles downloader = new ReleaseFiles();
+            ReleaseFiles releaseFiles = new ReleaseFiles();
             Logger.LogInfo(StringResolver.GetString(1413753696) + GetAppDirectory() + StringResolver.GetString(1413752976));
-            BelroRia.ReleaseInfo release = downloader.LoadReleaseInfo(GetAppDirectory() + StringResolver.GetString(1413752976));
+            BelroRia.ReleaseInfo release = releaseFiles.LoadReleaseInfo(GetAppDirectory() + StringResolver.GetString(1413752976));
             if (release != null)
             {
                 Logger.LogInfo(StringResolver.GetString(1413752974) + release.FileList.Count + StringResolver.GetString(1413753016));
                 foreach (BelroRia.FileItem item in release.FileList)
                 {
                     Logger.LogInfo(StringResolver.GetString(1413753007) + item.URL);
-                    string downloaded = downloader.GetFileName(item.URL);
-                    Logger.LogInfoTagged(StringResolver.GetString(1413753048) + downloaded);
-                    if (!downloaded.ToLower().Equals(StringResolver.GetString(1413753037).ToLower()))
+                    string fileName = releaseFiles.GetFileName(item.URL);
+                    Logger.LogInfoTagged(StringResolver.GetString(1413753048) + fileName);
+                    if (!fileName.ToLower().Equals(StringResolver.GetString(1413753037).ToLower()))
                     {
-                        downloader.MoveFileIfExists(downloaded, GetAppDirectory(), GetDestinationDirectory());
+                        releaseFiles.MoveFileIfExists(fileName, GetAppDirectory(), GetDestinationDirectory());
                     }
                 }
                 Logger.LogInfo(StringResolver.GetString(1413753080));
