@@ -72,7 +72,7 @@ public sealed class Logger
                 // Rotation happens only here, never while writing. A file over 5242880 bytes (5
                 // MB) is renamed with the digits of the current date and time before its
                 // extension, and the new writer starts an empty file.
-                if (fileInfo.Exists && fileInfo.Length > (long)Logger.maxFileSize)
+                if (fileInfo.Exists && fileInfo.Length > Logger.maxFileSize)
                 {
                     string newName = StringResolver.GetString(2100925477) + Logger.ExtractDigits(DateTime.Now.ToShortDateString()) + StringResolver.GetString(2100925477) + Logger.ExtractDigits(DateTime.Now.ToShortTimeString());
                     fileInfo.MoveTo(directory + Logger.StripExtension(fileName) + newName + Logger.GetExtension(fileName, true));
@@ -160,9 +160,7 @@ public sealed class Logger
     /// </summary>
     public static void CloseWriter()
     {
-        object obj = Logger.syncRoot;
-        Monitor.Enter(obj);
-        try
+        lock (Logger.syncRoot)
         {
             try
             {
@@ -176,10 +174,6 @@ public sealed class Logger
             {
             }
         }
-        finally
-        {
-            Monitor.Exit(obj);
-        }
     }
     /// <summary>
     /// Every entry is prefixed with the date, time, milliseconds and tag. Handlers run while the
@@ -191,9 +185,7 @@ public sealed class Logger
         {
             return;
         }
-        object obj = Logger.syncRoot;
-        Monitor.Enter(obj);
-        try
+        lock (Logger.syncRoot)
         {
             DateTime now = DateTime.Now;
             message = string.Concat(new string[]
@@ -220,10 +212,6 @@ public sealed class Logger
             {
                 Logger.pending.Add(message);
             }
-        }
-        finally
-        {
-            Monitor.Exit(obj);
         }
     }
     /// <summary>

@@ -120,10 +120,6 @@ public sealed class ReleaseFiles
             xmlWriter = XmlWriter.Create(path, settings);
             xmlSerializer.Serialize(xmlWriter, releaseInfo);
         }
-        catch (Exception)
-        {
-            throw;
-        }
         finally
         {
             if (xmlWriter != null)

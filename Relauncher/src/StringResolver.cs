@@ -81,7 +81,7 @@ internal static class StringResolver
                     }
                     else
                     {
-                        szKey = reader.ReadBytes((int)fixedKeyLength);
+                        szKey = reader.ReadBytes(fixedKeyLength);
                     }
                     AssemblyName assemblyName;
                     try
@@ -100,12 +100,12 @@ internal static class StringResolver
                     }
                     sKey = -89009087;
                     long stamp = KeyStamp.Get();
-                    sKey ^= (int)(uint)stamp;
+                    sKey ^= (int)stamp;
                     sKey ^= 950285643;
                     hash = hash & 268435314 ^ 6788;
                 }
                 position = token ^ 718174657 ^ sKey;
-                reader.BaseStream.Position = (long)position;
+                reader.BaseStream.Position = position;
                 if (szKey != null)
                 {
                     key = szKey;
@@ -121,7 +121,7 @@ internal static class StringResolver
                     }
                     else
                     {
-                        key = reader.ReadBytes((int)keyLength);
+                        key = reader.ReadBytes(keyLength);
                         for (int index = 0; index != key.Length; index++)
                         {
                             key[index] ^= (byte)(sKey >> ((index & 3) << 3));
@@ -224,7 +224,7 @@ internal static class StringResolver
             if ((mask <<= 1) == 256)
             {
                 mask = 1;
-                flags = (int)source[offset++];
+                flags = source[offset++];
             }
             if ((flags & mask) != 0)
             {
